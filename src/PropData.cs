@@ -17,6 +17,7 @@ public enum PropType
     Aggressivity,
     Boost,              //加速
     Barrier,
+    Dynamite,
 
 
 };

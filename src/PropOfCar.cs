@@ -119,7 +119,7 @@ public class PropOfCar: MonoBehaviour {
 	{
 		switch (type)
 		{
-			case PropType.SpeedUp:
+			case PropType.Boost:
 				car.SpeedUp();
 				break;
 			case PropType.Dynamite:
@@ -137,7 +137,7 @@ public class PropOfCar: MonoBehaviour {
 				}
 				StartCoroutine(MagnetEffect(lr, lr1));
 				break;
-			case PropType.Rocket:
+			case PropType.Missile:
 				SetAimState(true);
 				GameObject rocketprop  = Instantiate(PropManager.Instance.Rocket, rocketSpawnLocalPos.position, Quaternion.identity) as GameObject;
 				rocketprop.transform.rotation=XCarCamera.instance.gameObject.transform.rotation*Quaternion.Euler(-15,0,0);
@@ -172,7 +172,7 @@ public class PropOfCar: MonoBehaviour {
 		switch (prop.type)
 		{
 			case PropType.Magnet:
-			case PropType.Rocket:
+			case PropType.Missile:
 				break;
 		}
 	}
@@ -213,7 +213,7 @@ public class PropOfCar: MonoBehaviour {
 
 	public void BeRocketHited()
 	{
-		PropData prop = PropManager.Instance.GetPropByType(PropType.Rocket);
+		PropData prop = PropManager.Instance.GetPropByType(PropType.Missile);
 		car.SetState(XCarController.CarState.Brake);
 		if (rocketSound != null)
 		{

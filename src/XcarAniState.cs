@@ -1,0 +1,8 @@
+/// <summary>
+/// What a car's model shows: nothing special, or the flip after a hit.
+/// </summary>
+public enum XcarAniState
+{
+    Empty,
+    XcarTurnOVer,
+}
