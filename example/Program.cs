@@ -53,27 +53,28 @@ public static class Program
                 Input.Press(KeyCode.Q);
                 pressAt = float.PositiveInfinity;
             }
-            foreach (KeyValuePair<string, string> seenNow in Observe(race))
+            foreach ((string what, string state, string detail) in Observe(race))
             {
-                if (!seen.TryGetValue(seenNow.Key, out string before) || before != seenNow.Value)
+                if (!seen.TryGetValue(what, out string before) || before != state)
                 {
-                    Print(seenNow.Key + ": " + seenNow.Value);
-                    seen[seenNow.Key] = seenNow.Value;
+                    Print(what + ": " + state + detail);
+                    seen[what] = state;
                 }
             }
         }
         Print("race ends");
     }
 
-    // What can be seen of the cars and the props this frame.
-    static IEnumerable<KeyValuePair<string, string>> Observe(RaceSetup race)
+    // What can be seen of the cars and the props this frame; a line is printed when a state changes.
+    static IEnumerable<(string what, string state, string detail)> Observe(RaceSetup race)
     {
         PropOfCar player = race.player.GetComponent<PropOfCar>();
         Aiming aiming = race.player.transform.Find("Self/rc/PropRsy/PropRsy").GetComponent<Aiming>();
         yield return Seen("item box", !race.box.gameObject.activeSelf ? "gone" : race.box.box.gameObject.activeSelf ? "standing" : "burst");
         yield return Seen("player holds", player.prop == null ? "nothing" : player.prop.type.ToString());
         yield return Seen("prop button", player.inputProp.GetComponent<Image>().sprite.name);
-        yield return Seen("lock-on", aiming.Target == null ? "none" : aiming.Target.name + ", tip shown at " + GameUI.instance.AimingTip.position);
+        yield return Seen("lock-on", aiming.Target == null ? "none" : aiming.Target.name,
+            GameUI.instance.AimingTip.gameObject.activeSelf ? ", tip shown at " + GameUI.instance.AimingTip.position : ", tip hidden");
         yield return Seen("magnet beam", race.player.transform.Find("Self/rc/Magnet Red_vfx").gameObject.activeSelf ? "on" : "off");
         string fired = string.Join(", ", UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.parent == null && t.name.EndsWith("(Clone)")).Select(t => t.name));
         yield return Seen("props in play", fired == "" ? "none" : fired);
@@ -84,13 +85,13 @@ public static class Program
                 + (car.currentSpeed > car.maxSpeed * 1.5f ? ", boosted" : "")
                 + (car.transform.Find("FxBomb").gameObject.activeSelf ? ", mine blast shown" : "")
                 + (car.transform.Find("Self/Meshes").GetComponent<BoxCollider>().enabled ? "" : ", body collider off");
-            yield return Seen(car.name, state);
+            yield return Seen(car.name, state, ", speed " + car.GetComponent<Rigidbody>().velocity.magnitude.ToString("F1"));
         }
     }
 
-    static KeyValuePair<string, string> Seen(string what, string state)
+    static (string, string, string) Seen(string what, string state, string detail = "")
     {
-        return new KeyValuePair<string, string>(what, state);
+        return (what, state, detail);
     }
 
     static void RunUi()

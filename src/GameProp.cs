@@ -50,7 +50,7 @@ public class GameProp : MonoBehaviour
 
         getsound = PropManager.Instance.createSoundSource(transform);
 
-        PropManager.Instance.GetPropByType(type);
+        prop = PropManager.Instance.GetPropByType(type);
     }
 
 
@@ -90,13 +90,12 @@ public class GameProp : MonoBehaviour
         // Only Random boxes ask PropManager again when they reset.
         if (type == PropType.Random)
         {
-            PropManager.Instance.GetPropByType(type);
+            prop = PropManager.Instance.GetPropByType(type);
         }
     }
 
     void OnTriggerEnter(Collider other)
     {
-        // prop is never set in this class, so this handler always returns here.
         if (prop == null)
         {
             return;
@@ -112,5 +111,16 @@ public class GameProp : MonoBehaviour
         {
             return;
         }
+
+        // The car takes the box's prop: the player's through PropOfCar, an AI car's through XAICar.
+        if (car.isAI)
+        {
+            car.GetComponent<XAICar>().GetProp(prop.type);
+        }
+        else
+        {
+            car.GetComponent<PropOfCar>().GetProp(prop.type);
+        }
+        Bomb();
     }
 }

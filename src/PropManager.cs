@@ -60,7 +60,7 @@ public class PropManager : MonoBehaviour {
         }
     }
     public AudioSource createSoundSource( Transform parent ) {
-        if( getClip ) {
+        if( !getClip ) {
             return null ;
         }
         return AudioPlayer.instance.createSoundSource( parent , 5f , 1f , getClip , false , false , false , null ) ;

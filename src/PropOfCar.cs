@@ -67,6 +67,7 @@ public class PropOfCar: MonoBehaviour {
 	void Start () {
 		bombSound = AudioPlayer.instance.createSoundSource (trans, 5f, 1f, bombClip, false, false, false, null);
 		rocketSound = AudioPlayer.instance.createSoundSource (trans, 5f, 1f, rocketClip, false, false, false, null);
+		SetPropPrefabs();
 	}
 
 	void SetPropPrefabs()
@@ -113,6 +114,7 @@ public class PropOfCar: MonoBehaviour {
 		ResetProp(type);
 
 		inputProp.ChangeSprite(XGlobal.instance.propImgs[(int)type]);
+		PropUpdate();
 	}
 
 	public void UseProp(PropType type)
@@ -133,7 +135,7 @@ public class PropOfCar: MonoBehaviour {
 				if(RaceScene.instance.playerCarEngine.trans.Find("Self/rc/PropRsy/PropRsy").GetComponent<Aiming>().Target==null)
 				{
 					StartCoroutine(MagnetEffectNoTarget(lr, lr1));
-					return;
+					break;
 				}
 				StartCoroutine(MagnetEffect(lr, lr1));
 				break;
@@ -173,6 +175,7 @@ public class PropOfCar: MonoBehaviour {
 		{
 			case PropType.Magnet:
 			case PropType.Missile:
+				SetAimState(false);
 				break;
 		}
 	}
@@ -224,7 +227,10 @@ public class PropOfCar: MonoBehaviour {
 	void Update()
 	{
 
-if (Input.GetKeyDown(KeyCode.Q) && rocket) {
+if (Input.GetKeyDown(KeyCode.Q) && rocket && prop != null) {
+		rocket = false;
+		UseProp(prop.type);
+		StartCoroutine(delay());
 }
 	}
 	IEnumerator delay(){

@@ -34,12 +34,13 @@ public class RocketProp : MonoBehaviour
 			OnEnd(false);
 			return;
 		}
-		// Inside a squared distance of 2000 (about 44.7 units) the rocket moves at 2.5× speed.
-		if(temp.sqrMagnitude<2000){
-			transform.position += transform.forward * speed * Time.deltaTime*2.5f;
-		}
-		else if(temp.sqrMagnitude<1000){
+		// Inside a squared distance of 1000 (about 31.6 units) the rocket moves at 5× speed, inside
+		// 2000 (about 44.7 units) at 2.5×.
+		if(temp.sqrMagnitude<1000){
 		transform.position += transform.forward * speed * Time.deltaTime*5f;
+		}
+		else if(temp.sqrMagnitude<2000){
+			transform.position += transform.forward * speed * Time.deltaTime*2.5f;
 		}
 		else
 		transform.position += transform.forward * speed * Time.deltaTime;

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// The camera that follows the player's car.
+/// The race camera.
 /// </summary>
 public class XCarCamera : MonoBehaviour
 {

@@ -39,15 +39,17 @@ namespace UnityEngine
         private static readonly Vector3 gravity = new Vector3(0, -9.81f, 0);
         private static HashSet<KeyValuePair<Collider, Collider>> touching = new HashSet<KeyValuePair<Collider, Collider>>();
 
+        // As in Unity, a box that the ray starts in is not hit.
         public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance, int layerMask)
         {
             Vector3 d = direction.normalized;
             foreach (BoxCollider box in Boxes())
             {
-                if ((layerMask & (1 << box.gameObject.layer)) != 0)
+                Vector3 min = box.min, max = box.max;
+                bool inside = origin.x >= min.x && origin.x <= max.x && origin.y >= min.y && origin.y <= max.y && origin.z >= min.z && origin.z <= max.z;
+                if ((layerMask & (1 << box.gameObject.layer)) != 0 && !inside)
                 {
                     float near = 0, far = maxDistance;
-                    Vector3 min = box.min, max = box.max;
                     if (Slab(origin.x, d.x, min.x, max.x, ref near, ref far) && Slab(origin.y, d.y, min.y, max.y, ref near, ref far)
                         && Slab(origin.z, d.z, min.z, max.z, ref near, ref far))
                     {
