@@ -75,12 +75,13 @@ public static class Program
         yield return Seen("prop button", player.inputProp.GetComponent<Image>().sprite.name);
         yield return Seen("lock-on", aiming.Target == null ? "none" : aiming.Target.name,
             GameUI.instance.AimingTip.gameObject.activeSelf ? ", tip shown at " + GameUI.instance.AimingTip.position : ", tip hidden");
-        yield return Seen("magnet beam", race.player.transform.Find("Self/rc/Magnet Red_vfx").gameObject.activeSelf ? "on" : "off");
-        string fired = string.Join(", ", UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.parent == null && t.name.EndsWith("(Clone)")).Select(t => t.name));
+        string fired = string.Join(", ", UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.parent == null && t.name.EndsWith("(Clone)"))
+            .Select(t => t.name + (t.GetComponent<AIAutoAiming>()?.NowFire == true ? " launched" : "")));
         yield return Seen("props in play", fired == "" ? "none" : fired);
         foreach (XCarController car in race.aiCars.Append(race.player))
         {
             string state = car.state + (car.aniState == XcarAniState.Empty ? "" : ", " + car.aniState)
+                + (car.transform.Find("Self/rc/Magnet Red_vfx").gameObject.activeSelf ? ", magnet beam on" : "")
                 + (car.OutController ? ", pulled by its magnet" : "") + (car.GetComponent<XAICar>().InProp ? ", holding its prop" : "")
                 + (car.currentSpeed > car.maxSpeed * 1.5f ? ", boosted" : "")
                 + (car.transform.Find("FxBomb").gameObject.activeSelf ? ", mine blast shown" : "")

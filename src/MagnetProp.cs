@@ -60,6 +60,7 @@ public class MagnetProp : MonoBehaviour
     public void OnStart(Transform target, float speed, LineRenderer lr, Transform main)
     {
         this.speed = speed;
+        active = true;
         if (target != null)
         {
             this.target = target;

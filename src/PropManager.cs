@@ -93,7 +93,15 @@ public class PropManager : MonoBehaviour {
     }
 
     public XCarController GetTheNearestCarController( Transform player , int Laymast) {
-        return null ;
+        // The nearest racer other than player whose layer is in the mask Laymast.
+        XCarController nearest = null ;
+        foreach( XCarController car in RaceScene.instance.getAllRankedRacers() ) {
+            if( car.trans != player && ( Laymast & ( 1 << car.gameObject.layer ) ) != 0 &&
+                ( nearest == null || ( car.trans.position - player.position ).sqrMagnitude < ( nearest.trans.position - player.position ).sqrMagnitude ) ) {
+                nearest = car ;
+            }
+        }
+        return nearest ;
     }
     public PropOfCar GetPropOfCarFromCollider( Transform child ) {
         // This climbs from the hit collider's transform up through its parents until a PropOfCar
@@ -130,12 +138,11 @@ public class PropManager : MonoBehaviour {
             if( car == from ) {
                 continue ;
             }
-            // The cone test compares against 1 - sin(half angle), not cos. For angel 30, sin(15°)
-            // ≈ 0.259, so a car passes when the dot is above about 0.741, roughly within 42° of
-            // forward.
-            if( Vector3.Dot( from.trans.forward , ( car.trans.position - from.trans.position ).normalized) > 1 - Mathf.Sin(angel * 0.5f * Mathf.Deg2Rad) ) {
+            // A car passes when it lies within half of angel from forward: for angel 30, within 15°.
+            if( Vector3.Dot( from.trans.forward , ( car.trans.position - from.trans.position ).normalized) > Mathf.Cos(angel * 0.5f * Mathf.Deg2Rad) ) {
                 if( maxDis <= 0 ) {
                     maxDis = ( car.trans.position - from.trans.position ).magnitude ;
+                    res = car ;
                 }
                 if( maxDis > ( car.trans.position - from.trans.position ).magnitude ) {
                     maxDis = ( car.trans.position - from.trans.position ).magnitude ;
