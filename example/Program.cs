@@ -111,6 +111,11 @@ public static class Program
         bar.Value = 25;
         Engine.Run(1f);
         Print("Value = 25 is clamped to " + bar.Value + ": fill width " + fill.sizeDelta.x.ToString("F1"));
+        bar.gameObject.SetActive(false);
+        bar.Value = 2;
+        Engine.Run(1f);
+        Print("on the hidden bar, Value = 2 leaves the fill width at " + fill.sizeDelta.x.ToString("F1"));
+        bar.gameObject.SetActive(true);
         foreach (float value in new[] { 8f, 4f, 2f })
         {
             bar.setValueNoTween(value);
