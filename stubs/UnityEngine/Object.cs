@@ -46,11 +46,6 @@ namespace UnityEngine
             return base.GetHashCode();
         }
 
-        public override string ToString()
-        {
-            return name;
-        }
-
         public static GameObject Instantiate(GameObject original, Vector3 position, Quaternion rotation)
         {
             var map = new Dictionary<Object, Object>();
