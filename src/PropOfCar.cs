@@ -77,7 +77,7 @@ public class PropOfCar: MonoBehaviour {
 		propPrefabs = new GameObject[5];
 		for (int i = PropManager.Instance.propPrefabs.Length - 1; i >= 0; i--)
 		{
-			propPrefabs[i] = Instantiate(PropManager.Instance.propPrefabs[i], m_PropTrans.position, Quaternion.identity) as GameObject;
+			propPrefabs[i] = Instantiate(PropManager.Instance.propPrefabs[i], m_PropTrans.position, Quaternion.identity);
 			propPrefabs[i].transform.parent = m_PropTrans;
 			propPrefabs[i].SetActive(false);
 		}
@@ -141,7 +141,7 @@ public class PropOfCar: MonoBehaviour {
 				break;
 			case PropType.Missile:
 				SetAimState(true);
-				GameObject rocketprop  = Instantiate(PropManager.Instance.Rocket, rocketSpawnLocalPos.position, Quaternion.identity) as GameObject;
+				GameObject rocketprop  = Instantiate(PropManager.Instance.Rocket, rocketSpawnLocalPos.position, Quaternion.identity);
 				rocketprop.transform.rotation=XCarCamera.instance.gameObject.transform.rotation*Quaternion.Euler(-15,0,0);
 				
 				if(trans.Find("Self/rc/PropRsy/PropRsy").GetComponent<Aiming>().Target!=null)
@@ -319,15 +319,15 @@ if (Input.GetKeyDown(KeyCode.Q) && rocket && prop != null) {
 	 void OnDrawGizmosSelected(){
     Gizmos.color=Color.yellow;
     // DynamiteRedRange is a squared distance, so the cube side is its root: 25 gives 5.
-    Gizmos.DrawWireCube(transform.position+new Vector3(0,0,0),
-     new Vector3(Mathf.Sqrt((float)PropManager.Instance.DynamiteRedRange),Mathf.Sqrt((float)PropManager.Instance.DynamiteRedRange),Mathf.Sqrt((float)PropManager.Instance.DynamiteRedRange)));
+    Gizmos.DrawWireCube(transform.position,
+     new Vector3(Mathf.Sqrt(PropManager.Instance.DynamiteRedRange),Mathf.Sqrt(PropManager.Instance.DynamiteRedRange),Mathf.Sqrt(PropManager.Instance.DynamiteRedRange)));
     }
 	/// <summary>
 	/// Switches the struck car's collider off for 0.5 s, then back on.
 	/// </summary>
 	public void SetCarMeshHit(Transform car){
 		car.Find("Self/Meshes").GetComponent<BoxCollider>().enabled = false;
-		  DelayInvoke.delayDo(()=>{ car.Find("Self/Meshes").GetComponent<BoxCollider>().enabled = true;},0.5f,gameObject);;
+		  DelayInvoke.delayDo(()=>{ car.Find("Self/Meshes").GetComponent<BoxCollider>().enabled = true;},0.5f,gameObject);
 	
 			
 			PropManager.Instance.HitSoundEf.Play();
