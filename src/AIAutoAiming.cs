@@ -210,9 +210,8 @@ public class AIAutoAiming : MonoBehaviour
 
             }
 
-            Vector3 forward = transform.forward;
             // An unlocked rocket flies at twice its speed along its facing.
-            transform.position += forward * speed * 2 * Time.deltaTime;
+            transform.position += transform.forward * speed * 2 * Time.deltaTime;
 
         }
         else

@@ -156,8 +156,7 @@ public class AIautoAimingMagnet : MonoBehaviour
       
         if (Target == null)
         {
-            Vector3 temp = this.transform.forward;
-            this.transform.position += temp * speed * Time.deltaTime;
+            this.transform.position += this.transform.forward * speed * Time.deltaTime;
             return;
         }
         this.transform.position += this.transform.forward * speed * Time.deltaTime;

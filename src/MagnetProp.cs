@@ -26,8 +26,7 @@ public class MagnetProp : MonoBehaviour
         //当没有发射过  或者没有锁定目标 就直接飞
         if (target == null)
         {
-            Vector3 forward = transform.forward;
-            transform.position += forward * speed * Time.deltaTime;
+            transform.position += transform.forward * speed * Time.deltaTime;
             return;
         }
 

@@ -15,8 +15,7 @@ public class RocketProp : MonoBehaviour
 		
 		// Without a target the rocket flies straight at triple speed.
 		if(target == null) {
-			Vector3 tempDirection = transform.forward;
-			transform.position += tempDirection.normalized * 3f * speed * Time.deltaTime;
+			transform.position += transform.forward.normalized * 3f * speed * Time.deltaTime;
 			return;
 		}
 		temp = target.position - transform.position;
