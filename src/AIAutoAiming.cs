@@ -23,7 +23,7 @@ public class AIAutoAiming : MonoBehaviour
     [HideInInspector]
     public Transform MainSelfCar;
 
-    private int LV;
+    private int stepCount;
 
     void Start()
     {
@@ -54,17 +54,17 @@ public class AIAutoAiming : MonoBehaviour
     }
 
     /// <summary>
-    /// Counts every physics step but runs the body only on odd counts, and resetting LV to 0 keeps
-    /// the count from growing; the work runs every other step.
+    /// Counts every physics step but runs the body only on odd counts, and resetting stepCount to 0
+    /// keeps the count from growing; the work runs every other step.
     /// </summary>
     void FixedUpdate()
     {
-        LV++;
-        if (LV % 2 == 0)
+        stepCount++;
+        if (stepCount % 2 == 0)
         {
             return;
         }
-        LV = 0;
+        stepCount = 0;
 
         int idx = 0;
         // Cleared each pass so that with exactly one candidate, OneIdx is the one JudgeAutoAim

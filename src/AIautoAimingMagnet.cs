@@ -12,7 +12,7 @@ public class AIautoAimingMagnet : MonoBehaviour
     float speed;
     [HideInInspector]
     public Transform MainSelfCar;
-    int LV = 0;
+    int stepCount = 0;
     int CurIdxAI = -1;
     int OneIdx = -1;
     void Start()
@@ -43,11 +43,11 @@ public class AIautoAimingMagnet : MonoBehaviour
     {
 
 
-        LV++;
+        stepCount++;
 
-        if (LV % 2 == 0)
+        if (stepCount % 2 == 0)
             return;
-        LV = 0;
+        stepCount = 0;
 
         int MaxIdx = 0;
         OneIdx = -1;

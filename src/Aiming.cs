@@ -16,7 +16,7 @@ public class Aiming : MonoBehaviour
     public float AimLength = 100000;
     public bool StopAim = true;
     private int CurIdxAI = -1;
-    private int LV;
+    private int stepCount;
 
     void Start()
     {
@@ -42,12 +42,12 @@ public class Aiming : MonoBehaviour
     /// </summary>
     void FixedUpdate()
     {
-        LV++;
-        if (LV % 2 == 0)
+        stepCount++;
+        if (stepCount % 2 == 0)
         {
             return;
         }
-        LV = 0;
+        stepCount = 0;
         int idx = 0;
         int OneIdx = -1;
 
