@@ -49,7 +49,7 @@ public class AIautoAimingMagnet : MonoBehaviour
             return;
         stepCount = 0;
 
-        int MaxIdx = 0;
+        int idx = 0;
         OneIdx = -1;
 
         // Aiming has stopped, so any aiming sound still playing is stopped.
@@ -87,9 +87,9 @@ public class AIautoAimingMagnet : MonoBehaviour
                         for (int q = i + 1; q < Racers; q++)
                         {
                             if (targets.ContainsKey(i) && targets.ContainsKey(q))
-                                if (targets[i] < targets[q]) MaxIdx = i;
+                                if (targets[i] < targets[q]) idx = i;
                                 else
-                                    MaxIdx = q;
+                                    idx = q;
                         }
 
                     }
@@ -98,17 +98,17 @@ public class AIautoAimingMagnet : MonoBehaviour
                 {
                     // With exactly one candidate, OneIdx holds its index, set by the last
                     // successful JudgeAutoAim.
-                    MaxIdx = OneIdx;
+                    idx = OneIdx;
                 }
                 // Target is looked up again only when the chosen index changes.
-                if(CurIdxAI != MaxIdx)
+                if(CurIdxAI != idx)
                 {
                     // An index equal to Racers means the player car was chosen.
-                    if (MaxIdx != Racers)
-                        Target = RaceScene.instance.aiCarList[MaxIdx].gameObject;
+                    if (idx != Racers)
+                        Target = RaceScene.instance.aiCarList[idx].gameObject;
                     else
                         Target = RaceScene.instance.playerCarEngine.gameObject;
-                    CurIdxAI = MaxIdx;
+                    CurIdxAI = idx;
                 }
             }
             else
