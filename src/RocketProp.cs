@@ -22,13 +22,13 @@ public class RocketProp : MonoBehaviour
 
 		// Hit radius is squared: 10 (about 3.2 units) while the target is within about 31.6 units
 		// of the player's car, and 180 (about 13.4 units) beyond that.
-		Vector3 temp2=target.position-RaceScene.instance.playerCarEngine.trans.position;
-		int num=10;
-		if(temp2.sqrMagnitude>1000f){
-			num=180;
+		Vector3 targetFromPlayer=target.position-RaceScene.instance.playerCarEngine.trans.position;
+		int hitDissqr=10;
+		if(targetFromPlayer.sqrMagnitude>1000f){
+			hitDissqr=180;
 		}
-		else num=10;
-		if(temp.sqrMagnitude < num) {
+		else hitDissqr=10;
+		if(temp.sqrMagnitude < hitDissqr) {
 			target.GetComponent<XCarController>().resetCar(false,0.5f,15,XcarAniState.XcarTurnOVer);
 			OnEnd(false);
 			return;
@@ -60,9 +60,9 @@ public class RocketProp : MonoBehaviour
 
 	private float speed;
 
-	public void OnStart(Transform target,float speedo)
+	public void OnStart(Transform target,float flySpeed)
 	{
-		speed = speedo;
+		speed = flySpeed;
 		GameUI.instance.AimingTip.gameObject.SetActive(false);
 		if(target!=null){
 			// The target's current speed is added so the rocket can catch a moving car.
