@@ -92,11 +92,11 @@ public class PropManager : MonoBehaviour {
         return prop ;
     }
 
-    public XCarController GetTheNearestCarController( Transform player , int Laymast) {
-        // The nearest racer other than player whose layer is in the mask Laymast.
+    public XCarController GetTheNearestCarController( Transform player , int layerMask) {
+        // The nearest racer other than player whose layer is in layerMask.
         XCarController nearest = null ;
         foreach( XCarController car in RaceScene.instance.getAllRankedRacers() ) {
-            if( car.trans != player && ( Laymast & ( 1 << car.gameObject.layer ) ) != 0 &&
+            if( car.trans != player && ( layerMask & ( 1 << car.gameObject.layer ) ) != 0 &&
                 ( nearest == null || ( car.trans.position - player.position ).sqrMagnitude < ( nearest.trans.position - player.position ).sqrMagnitude ) ) {
                 nearest = car ;
             }
@@ -121,7 +121,7 @@ public class PropManager : MonoBehaviour {
     }
     void Update() {
     }
-    public XCarController GetFrontCar( XCarController from , float angel , bool ignorecast = true ) {
+    public XCarController GetFrontCar( XCarController from , float angle , bool ignorecast = true ) {
         if( RaceScene.instance == null ) {
             return null ;
         }
@@ -129,8 +129,8 @@ public class PropManager : MonoBehaviour {
         XCarController res = null ;
         // Clamping keeps the half angle within 0 to 90 degrees, so the threshold stays between 0
         // and 1.
-        angel = Mathf.Clamp( angel , 0 , 180 ) ;
-        float maxDis = 0 ;
+        angle = Mathf.Clamp( angle , 0 , 180 ) ;
+        float nearestDis = 0 ;
         // This walks the ranked racers from last to first and reads the list again on each pass.
         // The caller's own car is skipped.
         for( int i = RaceScene.instance.getAllRankedRacers().Length - 1 ; i >= 0 ; i -- ) {
@@ -138,14 +138,14 @@ public class PropManager : MonoBehaviour {
             if( car == from ) {
                 continue ;
             }
-            // A car passes when it lies within half of angel from forward: for angel 30, within 15°.
-            if( Vector3.Dot( from.trans.forward , ( car.trans.position - from.trans.position ).normalized) > Mathf.Cos(angel * 0.5f * Mathf.Deg2Rad) ) {
-                if( maxDis <= 0 ) {
-                    maxDis = ( car.trans.position - from.trans.position ).magnitude ;
+            // A car passes when it lies within half of angle from forward: for angle 30, within 15°.
+            if( Vector3.Dot( from.trans.forward , ( car.trans.position - from.trans.position ).normalized) > Mathf.Cos(angle * 0.5f * Mathf.Deg2Rad) ) {
+                if( nearestDis <= 0 ) {
+                    nearestDis = ( car.trans.position - from.trans.position ).magnitude ;
                     res = car ;
                 }
-                if( maxDis > ( car.trans.position - from.trans.position ).magnitude ) {
-                    maxDis = ( car.trans.position - from.trans.position ).magnitude ;
+                if( nearestDis > ( car.trans.position - from.trans.position ).magnitude ) {
+                    nearestDis = ( car.trans.position - from.trans.position ).magnitude ;
                     res = car ;
                 }
             }
