@@ -255,8 +255,8 @@ public class AIautoAimingMagnet : MonoBehaviour
 
     IEnumerator MagnetEffect(LineRenderer lr, LineRenderer lr1)
     {
-        bool over = true;
-        while (over)
+        bool pulling = true;
+        while (pulling)
         {
             if (!PropManager.Instance.MagnetSoundEf.isPlaying)
                 PropManager.Instance.MagnetSoundEf.Play();
@@ -290,13 +290,13 @@ public class AIautoAimingMagnet : MonoBehaviour
             {
                 RaceScene.instance.playerCarEngine.GetComponent<PropOfCar>().SetCarMeshHit(Target.transform);
                 Target.transform.GetComponent<XCarController>().resetCar(false, 0.5f, 15, XcarAniState.XcarTurnOVer);
-                over = false;
+                pulling = false;
             }
 
             // The pull also ends once the target leaves the same squared range used for aiming.
             if((Target.transform.position - MainSelfCar.position).sqrMagnitude > PropManager.Instance.AimDissqr / 5 + 500)
             {
-                over = false;
+                pulling = false;
             }
            yield return null; 
         }

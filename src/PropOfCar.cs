@@ -245,7 +245,7 @@ if (Input.GetKeyDown(KeyCode.Q) && rocket && prop != null) {
 	/// units. Player control is off for the whole drag and is restored afterwards.
 	/// </summary>
 	IEnumerator MagnetEffect(LineRenderer lr, LineRenderer lr1){
-	  bool over=true;
+	  bool pulling=true;
 	  	if(trans.Find("Self/rc/PropRsy/PropRsy").GetComponent<Aiming>().Target!=null)
 		{
 			target=trans.Find("Self/rc/PropRsy/PropRsy").GetComponent<Aiming>().Target.transform;
@@ -253,7 +253,7 @@ if (Input.GetKeyDown(KeyCode.Q) && rocket && prop != null) {
 		}
 		trans.GetComponent<XCarController>().OutController=true;
 		SetAimState(true);
-	  while(over){
+	  while(pulling){
 	  	if(!PropManager.Instance.MagnetSoundEf.isPlaying)
 		{PropManager.Instance.MagnetSoundEf.Play();}
 	  // Beam ends and glows sit 1 unit above each car's pivot.
@@ -280,7 +280,7 @@ if (Input.GetKeyDown(KeyCode.Q) && rocket && prop != null) {
 		if((target.position-trans.position).sqrMagnitude<20){
 		SetCarMeshHit(target);
 		target.GetComponent<XCarController>().resetCar(false,0.5f,15,XcarAniState.XcarTurnOVer);
-		 over=false;
+		 pulling=false;
 
 		}
 		yield return null;
