@@ -39,7 +39,7 @@ public class PropOfCar: MonoBehaviour {
 
 	private Rigidbody rigid;
 
-	private bool rocket =true;
+	private bool propReady =true;
 
 	/// <summary>
 	/// AI cars disable this component, so Update never runs for them and only the player's car
@@ -227,15 +227,15 @@ public class PropOfCar: MonoBehaviour {
 	void Update()
 	{
 
-if (Input.GetKeyDown(KeyCode.Q) && rocket && prop != null) {
-		rocket = false;
+if (Input.GetKeyDown(KeyCode.Q) && propReady && prop != null) {
+		propReady = false;
 		UseProp(prop.type);
 		StartCoroutine(delay());
 }
 	}
 	IEnumerator delay(){
 	yield return new WaitForSeconds(1);
-	rocket=true;
+	propReady=true;
 	}
 	public void SetAimState(bool  stop){
 	trans.Find("Self/rc/PropRsy/PropRsy").GetComponent<Aiming>().StopAim=stop;
