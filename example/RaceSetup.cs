@@ -84,7 +84,7 @@ public class RaceSetup
         m.AutoAimRocket = aiRocket.gameObject;
         m.AutoAimMagnet = Make("AutoAimMagnet", prefabs, Vector3.zero, typeof(AIautoAimingMagnet));
 
-        race.player = Car("Player", new Vector3(0, 0, 0), false);
+        race.player = Car("Player", Vector3.zero, false);
         race.player.GetComponent<PropOfCar>().inputProp = button;
         race.aiCars = new[] { Car("AI 0", new Vector3(3, 0, 50), true), Car("AI 1", new Vector3(0, 0, -100), true), Car("AI 2", new Vector3(-3, 0, 300), true) };
         RaceScene scene = new GameObject("RaceScene", typeof(RaceScene)).GetComponent<RaceScene>();
