@@ -107,25 +107,14 @@ public class AIAutoAiming : MonoBehaviour
             {
                 if(targets.Count > 1)
                 {
-                    // With several candidates, idx ends as the nearer of the last pair compared in
-                    // which both are candidates. Only keys below Racers take part, so the player
-                    // is not picked when several cars are in view.
-                    for (int i = 0; i < Racers; i++)
+                    // With several candidates, idx ends as the nearest of them, the player
+                    // (key Racers) included.
+                    idx = OneIdx;
+                    for (int i = 0; i <= Racers; i++)
                     {
-
-                        for (int j = i + 1; j < Racers; j++)
+                        if (targets.ContainsKey(i) && targets[i] < targets[idx])
                         {
-                            if (targets.ContainsKey(i) && targets.ContainsKey(j))
-                            {
-                                if (targets[i] < targets[j])
-                                {
-                                    idx = i;
-                                }
-                                else
-                                {
-                                    idx = j;
-                                }
-                            }
+                            idx = i;
                         }
                     }
                 }
@@ -229,7 +218,7 @@ public class AIAutoAiming : MonoBehaviour
             if (temp.sqrMagnitude < 10)
             {
                 Target.GetComponent<XCarController>().resetCar(false, 0.5f, 15, XcarAniState.XcarTurnOVer);
-                OnEnd(false);
+                OnEnd();
                 return;
             }
             else if (temp.sqrMagnitude < 1000)
@@ -251,7 +240,7 @@ public class AIAutoAiming : MonoBehaviour
             if (temp.sqrMagnitude < 2f)
             {
                 Target.GetComponent<XCarController>().resetCar(false, 0.5f, 15, XcarAniState.XcarTurnOVer);
-                OnEnd(false);
+                OnEnd();
                 return;
 
             }
@@ -278,10 +267,11 @@ public class AIAutoAiming : MonoBehaviour
 
     /// <summary>
     /// The default reset=true only blows up the rocket; passing false also flips the locked car.
-    /// The object is destroyed 0.5 s later so the blast effect can play.
+    /// The rocket stops aiming and flying, and is destroyed 0.5 s later so the blast effect can play.
     /// </summary>
     public void OnEnd(bool reset = true)
     {
+        StopAim = true;
         bodyRender.enabled = false;
         Effect.SetActive(true);
 

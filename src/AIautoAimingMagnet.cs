@@ -82,16 +82,12 @@ public class AIautoAimingMagnet : MonoBehaviour
             {
                 if (targets.Count > 1)
                 {
-                    for (int i = 0; i < Racers; i++)
+                    // The nearest candidate, the player (index Racers) included.
+                    idx = OneIdx;
+                    for (int i = 0; i <= Racers; i++)
                     {
-                        for (int q = i + 1; q < Racers; q++)
-                        {
-                            if (targets.ContainsKey(i) && targets.ContainsKey(q))
-                                if (targets[i] < targets[q]) idx = i;
-                                else
-                                    idx = q;
-                        }
-
+                        if (targets.ContainsKey(i) && targets[i] < targets[idx])
+                            idx = i;
                     }
                 }
                 else

@@ -81,23 +81,13 @@ public class Aiming : MonoBehaviour
         {
             if (targets.Count > 1)
             {
-                // With several candidates, idx ends as the nearer car of the last pair compared.
+                // With several candidates, idx ends as the nearest of them.
+                idx = OneIdx;
                 for (int i = 0; i < Racers; i++)
                 {
-
-                    for (int j = i + 1; j < Racers; j++)
+                    if (targets.ContainsKey(i) && targets[i] < targets[idx])
                     {
-                        if (targets.ContainsKey(i) && targets.ContainsKey(j))
-                        {
-                            if (targets[i] < targets[j])
-                            {
-                                idx = i;
-                            }
-                            else
-                            {
-                                idx = j;
-                            }
-                        }
+                        idx = i;
                     }
                 }
             }

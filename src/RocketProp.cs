@@ -30,7 +30,7 @@ public class RocketProp : MonoBehaviour
 		else hitDissqr=10;
 		if(temp.sqrMagnitude < hitDissqr) {
 			target.GetComponent<XCarController>().resetCar(false,0.5f,15,XcarAniState.XcarTurnOVer);
-			OnEnd(false);
+			OnEnd();
 			return;
 		}
 		// Inside a squared distance of 1000 (about 31.6 units) the rocket moves at 5× speed, inside

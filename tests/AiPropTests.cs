@@ -28,6 +28,22 @@ public class AiPropTests
         Engine.Run(2.5f);
         Assert.False(owner.InProp);
         Assert.Equal(XcarAniState.XcarTurnOVer, FlippedWithin(2f, race.player).aniState);
+        Engine.Run(0.6f);
+        Assert.Equal(XcarAniState.Empty, race.player.aniState);
+    }
+
+    // AI 2 is put in view just beyond the player, and AI 0 out of view.
+    [Fact]
+    public void AiRocketAndMagnetGoForTheNearestCarInView()
+    {
+        foreach (PropType type in new[] { PropType.Missile, PropType.Magnet })
+        {
+            RaceSetup race = PlayerPropTests.Race(type, true);
+            PlayerPropTests.OutOfView(race.aiCars[0]);
+            race.aiCars[2].transform.position = race.player.transform.position + new Vector3(3, 0, 10);
+
+            Assert.Equal(XcarAniState.XcarTurnOVer, FlippedWithin(7f, race.player).aniState);
+        }
     }
 
     [Fact]

@@ -78,6 +78,17 @@ public class PlayerPropTests
     }
 
     [Fact]
+    public void LockOnTakesTheNearestOfSeveralCarsInView()
+    {
+        RaceSetup race = Race(PropType.Missile);
+        race.aiCars[1].transform.position = race.player.transform.position + new Vector3(0, 0, 80);
+        race.aiCars[2].transform.position = race.player.transform.position + new Vector3(-3, 0, 100);
+        Engine.Run(0.06f);
+
+        Assert.Same(race.aiCars[0].gameObject, race.player.transform.Find("Self/rc/PropRsy/PropRsy").GetComponent<Aiming>().Target);
+    }
+
+    [Fact]
     public void MissileFliesToTheLockedCarAndFlipsIt()
     {
         RaceSetup race = Race(PropType.Missile);
