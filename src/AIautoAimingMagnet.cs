@@ -177,7 +177,7 @@ public class AIautoAimingMagnet : MonoBehaviour
 
         
 
-        if (Physics.Raycast(this.transform.position, dir.normalized, dir.magnitude + 1, LayerMask.NameToLayer("Road")) == false)
+        if (Physics.Raycast(this.transform.position, dir.normalized, dir.magnitude + 1, 1 << LayerMask.NameToLayer("Road")) == false)
         {
             this.transform.forward = Vector3.RotateTowards(this.transform.forward, dir.normalized, 0.1f, PropManager.Instance.AimAngle);
         }
@@ -274,7 +274,7 @@ public class AIautoAimingMagnet : MonoBehaviour
             {
                 transform.forward = temp.normalized;      
             }
-            if (Physics.Raycast(MainSelfCar.position, temp.normalized, temp.magnitude + 1, LayerMask.NameToLayer("Road")) == false)
+            if (Physics.Raycast(MainSelfCar.position, temp.normalized, temp.magnitude + 1, 1 << LayerMask.NameToLayer("Road")) == false)
             {
                MainSelfCar.forward = Vector3.RotateTowards(MainSelfCar.forward, temp.normalized, 0.1f, 5);
             }

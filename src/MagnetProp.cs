@@ -49,7 +49,7 @@ public class MagnetProp : MonoBehaviour
             transform.forward = temp.normalized;
         }
 
-        if (!Physics.Raycast(transform.position, temp.normalized, temp.magnitude + 1, LayerMask.NameToLayer("Road")))
+        if (!Physics.Raycast(transform.position, temp.normalized, temp.magnitude + 1, 1 << LayerMask.NameToLayer("Road")))
         {
             transform.forward = Vector3.RotateTowards(transform.forward, temp.normalized, 0.1f, deltaAngle);
         }

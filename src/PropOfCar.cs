@@ -274,7 +274,7 @@ if (Input.GetKeyDown(KeyCode.Q) && propReady && prop != null) {
 					transform.forward = temp.normalized;
 				}
 				
-					if(!Physics.Raycast(trans.position,temp.normalized,temp.magnitude+1f,LayerMask.NameToLayer("Road")))
+					if(!Physics.Raycast(trans.position,temp.normalized,temp.magnitude+1f,1 << LayerMask.NameToLayer("Road")))
 				trans.forward = Vector3.RotateTowards(trans.forward, temp.normalized, 0.1f, 5f);
 			
 		if((target.position-trans.position).sqrMagnitude<20){

@@ -123,4 +123,22 @@ public class AiPropTests
         Assert.False(magnet.active);
         Assert.True(magnet.Effect.activeSelf);
     }
+
+    [Fact]
+    public void MagnetMissileAndAiMagnetDoNotTurnWhileTheRoadBlocksTheWay()
+    {
+        RaceSetup race = RaceSetup.Build(PropType.Magnet, true);
+        Engine.Step();
+        MagnetProp magnet = Magnet(race, race.player.transform.position, race.aiCars[0].transform);
+        Vector3 forward = PlayerPropTests.RoadBetween(magnet.transform, race.aiCars[0].transform);
+        Engine.Step();
+        Assert.Equal(forward, magnet.transform.forward);
+
+        race = PlayerPropTests.Race(PropType.Magnet, true);
+        Engine.Run(2.2f);
+        forward = PlayerPropTests.RoadBetween(race.aiCars[1].transform, race.player.transform);
+        Engine.Run(0.2f);
+        Assert.True(race.aiCars[1].transform.Find("Self/rc/Magnet Red_vfx").gameObject.activeSelf);
+        Assert.Equal(forward, race.aiCars[1].transform.forward);
+    }
 }

@@ -23,6 +23,18 @@ public class PlayerPropTests
         car.transform.position += new Vector3(500, 0, 0);
     }
 
+    // Puts target 30 to the side of mover and 100 ahead, more than 5 degrees off its facing, with a
+    // wall on the Road layer in between; gives mover's facing.
+    internal static Vector3 RoadBetween(Transform mover, Transform target)
+    {
+        target.position = mover.position + new Vector3(30, 0, 100);
+        GameObject road = new GameObject("Road", typeof(BoxCollider));
+        road.layer = LayerMask.NameToLayer("Road");
+        road.transform.position = mover.position + new Vector3(15, 0, 50);
+        road.GetComponent<BoxCollider>().size = new Vector3(10, 10, 30);
+        return mover.forward;
+    }
+
     static Transform Named(string name)
     {
         return Object.FindObjectsOfType<Transform>().FirstOrDefault(t => t.name == name);
@@ -114,6 +126,25 @@ public class PlayerPropTests
 
         Engine.Step();
         Assert.Equal(5 * (100 + race.aiCars[2].currentSpeed) * Time.deltaTime, (rocket.transform.position - before).magnitude, 0);
+    }
+
+    [Fact]
+    public void RocketAndMagnetDoNotTurnWhileTheRoadBlocksTheWay()
+    {
+        RaceSetup race = RaceSetup.Build(PropType.Missile, false);
+        Engine.Step();
+        RocketProp rocket = Object.Instantiate(race.manager.Rocket, Vector3.zero, Quaternion.identity).GetComponent<RocketProp>();
+        rocket.OnStart(race.aiCars[2].transform, 100);
+        Vector3 forward = RoadBetween(rocket.transform, race.aiCars[2].transform);
+        Engine.Step();
+        Assert.Equal(forward, rocket.transform.forward);
+
+        race = Race(PropType.Magnet);
+        forward = RoadBetween(race.player.transform, race.aiCars[0].transform);
+        Engine.Run(0.06f);
+        PressQ();
+        Assert.True(race.player.OutController);
+        Assert.Equal(forward, race.player.transform.forward);
     }
 
     [Fact]
