@@ -240,6 +240,7 @@ public class AIautoAimingMagnet : MonoBehaviour
             // An enabled AI target that is using its own prop cancels the magnet with no effect.
             if (Target.transform.GetComponent<XAICar>().enabled && Target.transform.GetComponent<XAICar>().InProp)
             {
+                lr.gameObject.SetActive(false);
                 Destroy(gameObject);
             }
             else

@@ -88,6 +88,20 @@ public class AiPropTests
         Assert.Empty(Object.FindObjectsOfType<AIautoAimingMagnet>());
     }
 
+    [Fact]
+    public void AiMagnetAtACarUsingItsOwnPropHidesTheBeamAndGoes()
+    {
+        RaceSetup race = PlayerPropTests.Race(PropType.Magnet, true);
+        PlayerPropTests.OutOfView(race.player);
+        race.aiCars[2].transform.position = race.aiCars[1].transform.position + new Vector3(0, 0, 20);
+        race.aiCars[2].GetComponent<XAICar>().InProp = true;
+
+        Engine.Run(2.5f);
+        Assert.False(race.aiCars[1].transform.Find("Self/rc/Magnet Red_vfx").gameObject.activeSelf);
+        Assert.Empty(Object.FindObjectsOfType<AIautoAimingMagnet>());
+        Assert.Equal(XcarAniState.Empty, race.aiCars[2].aniState);
+    }
+
     static MagnetProp Magnet(RaceSetup race, Vector3 at, Transform target)
     {
         MagnetProp magnet = Object.Instantiate(race.manager.Magent, at, Quaternion.identity).GetComponent<MagnetProp>();
