@@ -38,14 +38,14 @@ public class GameProp : MonoBehaviour
         }
 
 
-        // A box is expected to have a child named "Effect" holding a ParticleSystem; otherwise
-        // Find returns null and the next line throws.
+        // Without one set in the inspector, a box is expected to have a child named "Effect"
+        // holding a ParticleSystem; otherwise Find returns null and the line after it throws.
         if (effectParent == null)
         {
             effectParent = curTrans.Find("Effect");
-            bombEffect = effectParent.GetComponentInChildren<ParticleSystem>();
-            effectParent.gameObject.SetActive(false);
         }
+        bombEffect = effectParent.GetComponentInChildren<ParticleSystem>();
+        effectParent.gameObject.SetActive(false);
 
 
         getsound = PropManager.Instance.createSoundSource(transform);

@@ -111,9 +111,9 @@ public class PropOfCar: MonoBehaviour {
 		}
 		prop = PropManager.Instance.GetPropByType(type);
 
-		ResetProp(type);
+		ResetProp(prop.type);
 
-		inputProp.ChangeSprite(XGlobal.instance.propImgs[(int)type]);
+		inputProp.ChangeSprite(XGlobal.instance.propImgs[(int)prop.type]);
 		PropUpdate();
 	}
 

@@ -61,6 +61,28 @@ public class PlayerPropTests
     }
 
     [Fact]
+    public void ABoxWithItsEffectSetInTheInspectorBurstsToo()
+    {
+        RaceSetup race = RaceSetup.Build(PropType.Magnet, false);
+        race.box.effectParent = race.box.transform.Find("Effect");
+        Engine.Run(2f);
+
+        Assert.Equal(PropType.Magnet, race.player.GetComponent<PropOfCar>().prop.type);
+        Assert.False(race.box.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void ARandomPropShowsTheIconOfThePropDrawn()
+    {
+        RaceSetup race = RaceSetup.Build(PropType.Dynamite, false);
+        Engine.Step();
+        PropOfCar player = race.player.GetComponent<PropOfCar>();
+
+        player.GetProp(PropType.Random);
+        Assert.Equal(player.prop.type.ToString(), player.inputProp.GetComponent<UnityEngine.UI.Image>().sprite.name);
+    }
+
+    [Fact]
     public void ASecondPropIsNotTakenWhileOneIsHeld()
     {
         PropOfCar player = Race(PropType.Magnet).player.GetComponent<PropOfCar>();
