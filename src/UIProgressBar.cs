@@ -43,14 +43,14 @@ public class UIProgressBar : MonoBehaviour
         }
         set
         {
-            float oldProgSize = progSize;
+            float shownSize = valueTransform.sizeDelta.x;
             
             progValue = Mathf.Clamp(value, 0, maxValue_);
             progSize = valueToSize(progValue);			
 			
-            // The change test compares pixel widths, not values, so a new value that maps to the
-            // same width starts no animation.
-            if (!XUtils.Tools.FloatEqual(progSize, oldProgSize, 0.0001f))
+            // The change test compares the new width with the width shown, not values, so a new
+            // value that maps to the shown width starts no animation.
+            if (!XUtils.Tools.FloatEqual(progSize, shownSize, 0.0001f))
             {
                 if (co != null)
                 {

@@ -6,7 +6,7 @@ using Xunit;
 public class UiTests
 {
     [Fact]
-    public void ValueMovesTheFillStepByStepAndNotOnAHiddenBar()
+    public void ValueMovesTheFillStepByStepAndOnAHiddenBarOnlyOnceShownAndSet()
     {
         (UIProgressBar bar, UITapSound tap) = RaceSetup.BuildUi();
         Engine.Step();
@@ -22,6 +22,10 @@ public class UiTests
         bar.Value = 2;
         Engine.Run(1f);
         Assert.Equal(100, fill.sizeDelta.x, 3);
+        bar.gameObject.SetActive(true);
+        bar.Value = 2;
+        Engine.Run(1f);
+        Assert.Equal(40, fill.sizeDelta.x, 3);
     }
 
     [Fact]
