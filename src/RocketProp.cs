@@ -116,7 +116,7 @@ public class RocketProp : MonoBehaviour
 	
 	void OnTriggerEnter(Collider other)
 	{
-		if(other.name == "dazhuo" || other.name == "InterrogationMark Gold")
+		if(!active || other.name == "dazhuo" || other.name == "InterrogationMark Gold")
 		{
 			return;
 		}
@@ -124,7 +124,7 @@ public class RocketProp : MonoBehaviour
 		// ignored.
 		if (target != null)
 		{
-			if (other.name == "Meshes" || !other.transform.parent.parent.CompareTag("Vehicle"))
+			if (other.name == "Meshes" || other.transform.parent == null || other.transform.parent.parent == null || !other.transform.parent.parent.CompareTag("Vehicle"))
 			{
 				return;
 			}
