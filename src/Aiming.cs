@@ -38,16 +38,16 @@ public class Aiming : MonoBehaviour
     }
 
     /// <summary>
-    /// Runs every other physics step, in the same way as AIAutoAiming.
+    /// Runs every other physics step.
     /// </summary>
     void FixedUpdate()
     {
         stepCount++;
         if (stepCount % 2 == 0)
         {
+            stepCount = 0;
             return;
         }
-        stepCount = 0;
         int idx = 0;
         int OneIdx = -1;
 
