@@ -32,6 +32,22 @@ public class AiPropTests
         Assert.Equal(XcarAniState.Empty, race.player.aniState);
     }
 
+    // At launch the player is put 35 degrees off the rocket's nose, where it no longer snaps to it.
+    [Fact]
+    public void AiRocketDoesNotTurnWhileTheRoadBlocksTheWay()
+    {
+        RaceSetup race = PlayerPropTests.Race(PropType.Missile, true);
+        AIAutoAiming rocket = Object.FindObjectsOfType<AIAutoAiming>()[0];
+        while (!rocket.NowFire)
+        {
+            Engine.Step();
+        }
+        Vector3 forward = PlayerPropTests.RoadBetween(rocket.transform, race.player.transform, 70);
+
+        Engine.Step();
+        Assert.Equal(forward, rocket.transform.forward);
+    }
+
     // AI 2 is put in view just beyond the player, and AI 0 out of view.
     [Fact]
     public void AiRocketAndMagnetGoForTheNearestCarInView()

@@ -23,14 +23,14 @@ public class PlayerPropTests
         car.transform.position += new Vector3(500, 0, 0);
     }
 
-    // Puts target 30 to the side of mover and 100 ahead, more than 5 degrees off its facing, with a
-    // wall on the Road layer in between; gives mover's facing.
-    internal static Vector3 RoadBetween(Transform mover, Transform target)
+    // Puts target 100 ahead of mover and side to its right, by default more than 5 degrees off its
+    // facing, with a wall on the Road layer in between; gives mover's facing.
+    internal static Vector3 RoadBetween(Transform mover, Transform target, float side = 30)
     {
-        target.position = mover.position + new Vector3(30, 0, 100);
+        target.position = mover.position + mover.rotation * new Vector3(side, 0, 100);
         GameObject road = new GameObject("Road", typeof(BoxCollider));
         road.layer = LayerMask.NameToLayer("Road");
-        road.transform.position = mover.position + new Vector3(15, 0, 50);
+        road.transform.position = mover.position + mover.rotation * new Vector3(side / 2, 0, 50);
         road.GetComponent<BoxCollider>().size = new Vector3(10, 10, 30);
         return mover.forward;
     }
