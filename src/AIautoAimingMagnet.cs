@@ -273,7 +273,7 @@ public class AIautoAimingMagnet : MonoBehaviour
             Vector3 temp = Target.transform.position - MainSelfCar.position;
             if (Vector3.Angle(MainSelfCar.forward, temp) < 5f)
             {
-                transform.forward = temp.normalized;      
+                MainSelfCar.forward = temp.normalized;      
             }
             if (Physics.Raycast(MainSelfCar.position, temp.normalized, temp.magnitude + 1, 1 << LayerMask.NameToLayer("Road")) == false)
             {

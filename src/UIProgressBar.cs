@@ -89,6 +89,10 @@ public class UIProgressBar : MonoBehaviour
 	
 	public void setValueNoTween(float value, bool updateColor=false){
 		
+		if (co != null)
+		{
+			StopCoroutine(co);
+		}
 		progValue = Mathf.Clamp(value, 0, maxValue_);
         progSize = valueToSize(progValue);
 
